@@ -21,9 +21,10 @@ namespace ASPNETVersionSwitcher.Classes
 			foreach (string folder in folders)
 			{
 				// rebuilt from the name, as GetDirectories may join it with another separator
-				string path = root + @"\" + System.IO.Path.GetFileName(folder);
+				string name = Path.GetFileName(folder);
+				string path = root + @"\" + name;
 				if (File.Exists(path + @"\" + ASPNETVersionSwitcher.COMMAND_LINE_UTIL))
-					this.InnerList.Add(new FrameworkVersion(System.IO.Path.GetFileName(folder).TrimStart('v'), path));
+					this.InnerList.Add(new FrameworkVersion(name.TrimStart('v'), path));
 			}
 		}
 	}

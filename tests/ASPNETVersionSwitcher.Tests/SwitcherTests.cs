@@ -172,7 +172,7 @@ namespace ASPNETVersionSwitcher.Tests
 				TreeNode site = Node(form, 0), shop = Node(form, 0, 0), admin = Node(form, 0, 0, 0), intranet = Node(form, 1);
 				Assert.Equal(new[] {"Default Web Site", "Shop", "Admin", "Intranet"}, new[] {site.Text, shop.Text, admin.Text, intranet.Text});
 				// images only inherits the root's AppRoot
-				Assert.Equal(1, site.Nodes.Count);
+				Assert.Single(site.Nodes);
 				Assert.Equal(new object[] {"IIS://localhost/W3SVC/1/ROOT", @"C:\Inetpub\wwwroot"}, new[] {((object[])site.Tag)[0], ((object[])site.Tag)[2]});
 				Assert.Equal(new[] {"1.1.4322", "2.0.50727", "2.0.50727", null}, new[] {Version(site), Version(shop), Version(admin), Version(intranet)});
 				Assert.Equal(SystemColors.HotTrack, shop.ForeColor);
