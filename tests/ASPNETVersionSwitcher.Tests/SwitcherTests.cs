@@ -57,9 +57,14 @@ namespace ASPNETVersionSwitcher.Tests
 				+ (withUpdateService ? "<add key=\"UpdateWebService\" value=\"" + Service + "AppUpdaterWS.asmx\" />" : "") + "</appSettings></configuration>");
 		}
 
-		static Switcher Open()
+		static void CopyMetaBase()
 		{
 			File.Copy(Path.Combine(Base, "MetaBase.xml"), Path.Combine(Windows, "system32/inetsrv/MetaBase.xml"), true);
+		}
+
+		static Switcher Open()
+		{
+			CopyMetaBase();
 			Switcher form = new Switcher();
 			form.Show();
 			// Mono raises Load from the message queue
@@ -322,7 +327,7 @@ namespace ASPNETVersionSwitcher.Tests
 		[Fact]
 		public void UpdateCheck_AsksForANewerVersionAndRestartReturnsTwo()
 		{
-			File.Copy(Path.Combine(Base, "MetaBase.xml"), Path.Combine(Windows, "system32/inetsrv/MetaBase.xml"), true);
+			CopyMetaBase();
 			List<string> asked = new List<string>();
 			// the same version: nothing is asked, and File > Exit ends Main with 0
 			Timer exit = new Timer();
