@@ -349,8 +349,8 @@ namespace ASPNETVersionSwitcher
 
 		/// <summary>
 		/// Runs the switch on a thread-pool thread so the main window stays responsive. The output
-		/// window is created on this thread, yet the delegate writes to its text box from the
-		/// worker thread.
+		/// window is created on this thread, and the delegate writes to its text box through
+		/// Invoke.
 		/// </summary>
 		private void SwitchFrameworkVersion(string webPath, FrameworkVersion version)
 		{

@@ -99,12 +99,17 @@ namespace ASPNETVersionSwitcher
 				arguments = "-sn ";
 			// remove the iis path and use the full web path
 			arguments +=  "\"" + webPath.Replace(ASPNETVersionSwitcher.SERVERNAME, string.Empty) + "\"";
-			this.txtOutput.Text = "Starting: " + executable + " " + arguments + Environment.NewLine + Environment.NewLine;
-			// Refresh paints the start line before the run blocks, up to the 120 passed to
-			// Cmd.Run.
-			this.txtOutput.Refresh();
+			// This runs on a worker thread, so the text box is written through Invoke on the
+			// thread that created it.
+			this.Invoke(new MethodInvoker(delegate
+			{
+				this.txtOutput.Text = "Starting: " + executable + " " + arguments + Environment.NewLine + Environment.NewLine;
+				// Refresh paints the start line before the run blocks, up to the 120 passed to
+				// Cmd.Run.
+				this.txtOutput.Refresh();
+			}));
 			string output = Cmd.Run(executable, arguments, 120, false);
-			this.txtOutput.Text = this.txtOutput.Text + output;	
+			this.Invoke(new MethodInvoker(delegate { this.txtOutput.Text = this.txtOutput.Text + output; }));
 		}
 	}
 }

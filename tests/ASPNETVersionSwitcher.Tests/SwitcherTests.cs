@@ -225,6 +225,8 @@ namespace ASPNETVersionSwitcher.Tests
 		[Fact]
 		public void SwitchVersion_RunsRegiisAndRefreshShowsTheNewMapping()
 		{
+			// the output window is written from the UI thread only
+			Control.CheckForIllegalCrossThreadCalls = true;
 			using (Switcher form = Open())
 			{
 				Assert.Contains("aspnet_regiis.exe -s \"W3SVC/1/ROOT/Shop\"", Switch(form, 0, true));
@@ -236,6 +238,7 @@ namespace ASPNETVersionSwitcher.Tests
 				Press(form, Keys.F5);
 				Assert.Equal(new[] {"2.0.50727", "1.1.4322"}, new[] {Version(Node(form, 0, 0)), Version(Node(form, 0, 0, 0))});
 			}
+			Control.CheckForIllegalCrossThreadCalls = false;
 		}
 
 		[Fact]
