@@ -219,10 +219,16 @@ namespace ASPNETVersionSwitcher
 					else 
 						((TreeNode)parentNode).Nodes.Add(newNode);
 					
-					// find the virtual folder
+					// find the virtual folder; the children not kept are disposed here
 					foreach (DirectoryEntry vs in entry.Children)
 						if (vs.SchemaClassName == "IIsWebVirtualDir")
+						{
+							if (node != entry)
+								node.Dispose();
 							node = vs;
+						}
+						else
+							vs.Dispose();
 				}
 				else if (node.SchemaClassName == "IIsWebVirtualDir" || node.SchemaClassName == "IIsWebDirectory")
 				{
@@ -287,10 +293,14 @@ namespace ASPNETVersionSwitcher
 					if (childWebSiteCount == 0 && newNode.Tag == null)
 						newNode.Remove();
 
-					// When a web server was found, this disposes its virtual-directory child; the
-					// server entry from the enumeration is not disposed here.
+					// When a web server was found, this disposes its virtual-directory child, and the
+					// server entry after it.
 					node.Dispose();
+					if (node != entry)
+						entry.Dispose();
 				}
+				else
+					entry.Dispose();
 			}
 
 			return count;
