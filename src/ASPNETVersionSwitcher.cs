@@ -264,22 +264,22 @@ namespace ASPNETVersionSwitcher
 						framework = GetFrameworkVersion(scriptMaps);
 
 						// WInnt/system32/adsutil.vbs GET w3svc/1/ROOT/Path
-						string phrPath = string.Empty;
+						string physicalPath = string.Empty;
 						try 
 						{
 							if (node.Properties.Contains("Path") && node.Properties["Path"].Value is string)
-								phrPath = node.Properties["Path"].Value.ToString();
+								physicalPath = node.Properties["Path"].Value.ToString();
 						}
 						catch {} // item path has been changed in a unsupported way
 
 						// Nodes with a physical path are coloured so the user can see which ones a
 						// double-click will open.
-						if (phrPath != string.Empty)
+						if (physicalPath != string.Empty)
 							newNode.ForeColor = SystemColors.HotTrack;
 
 						// Tag layout read by the event handlers: [0] metabase path, [1]
 						// FrameworkVersion or null, [2] physical path or empty.
-						newNode.Tag = new object[] {node.Path, framework, phrPath};
+						newNode.Tag = new object[] {node.Path, framework, physicalPath};
 						count++;
 					}
 					
